@@ -1,0 +1,18 @@
+using System;
+using Microsoft.Azure.WebJobs;
+using Microsoft.Azure.WebJobs.Extensions.Http;
+using Microsoft.Azure.WebJobs.Host;
+using Newtonsoft.Json;
+using System.Data.SqlClient;
+
+namespace FunctionApp.Model
+{
+    public class Location
+    {
+        public Guid LocationID { get; set; }
+        public Guid UserID { get; set; }
+        public float Longitude { get; set; }
+        public float Latitude { get; set; }
+        public DateTime TimeStamp { get; set; }
+    }
+}
