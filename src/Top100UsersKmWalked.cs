@@ -14,7 +14,7 @@ namespace FunctionApp
 {
     public static class Top100UsersKmWalked
     {
-        private static string CONNECTIONSTRING = System.Environment.GetEnvironmentVariable("CONNECTIONSTRING");
+        private static string CONNECTIONSTRING = System.Environment.GetEnvironmentVariable("ConnectionString");
 
         [FunctionName("Top100UsersKmWalked")]
         public static HttpResponseMessage Run([HttpTrigger(AuthorizationLevel.Function, "get", Route = "users/leaderboard/km/")]HttpRequestMessage req, TraceWriter log)

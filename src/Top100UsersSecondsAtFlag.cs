@@ -13,7 +13,7 @@ namespace FunctionApp
 {
     public static class Top100UsersSecondsAtFlag
     {
-        private static string CONNECTIONSTRING = System.Environment.GetEnvironmentVariable("CONNECTIONSTRING");
+        private static string CONNECTIONSTRING = System.Environment.GetEnvironmentVariable("ConnectionString");
         [FunctionName("Top100UsersSecondsAtFlag")]
         public static HttpResponseMessage Run([HttpTrigger(AuthorizationLevel.Function, "get",
             Route = "users/leaderboard/flag/")]HttpRequestMessage req, TraceWriter log)

@@ -14,7 +14,7 @@ namespace FunctionApp
     public static class UpdateUsername
     {
         private static string CONNECTIONSTRING = System.Environment.GetEnvironmentVariable("ConnectionString");
-        [FunctionName("UpdateKmWalked")]
+        [FunctionName("UpdateUsername")]
         public static async Task<HttpResponseMessage> RunAsync([HttpTrigger(AuthorizationLevel.Function, "put",
             Route = "location/km/{userid}")]HttpRequestMessage req, string userid, TraceWriter log)
         {
