@@ -32,7 +32,7 @@ namespace FunctionApp
                         cmd.CommandText = newUser;
                         cmd.Parameters.AddWithValue("@UserID", user.UserID);
                         cmd.Parameters.AddWithValue("@UserName", user.Username);
-                        cmd.Parameters.AddWithValue("@Password", user.Password);
+                        cmd.Parameters.AddWithValue("@Password", PasswordHash.Of(user.Password));
                         cmd.Parameters.AddWithValue("@KmWalked", user.KmWalked);
                         cmd.Parameters.AddWithValue("@SecondsAtFlag", user.SecondsAtFlag);
                         cmd.ExecuteNonQuery();
@@ -42,10 +42,14 @@ namespace FunctionApp
                     return req.CreateResponse(HttpStatusCode.OK, user.UserID);
                 }
             }
-            catch (Exception ex)
+            catch (SqlException ex) when (ex.Number == 2627 || ex.Number == 2601)
             {
 
                 return req.CreateResponse(HttpStatusCode.OK, "Username exists");
+            }
+            catch (Exception ex)
+            {
+                return req.CreateResponse(HttpStatusCode.InternalServerError, "something went wrong");
             }
         }
     }

@@ -15,7 +15,7 @@ namespace FunctionApp
     {
         private static string CONNECTIONSTRING = System.Environment.GetEnvironmentVariable("ConnectionString");
         [FunctionName("PostUsersToTeam")]
-        public static async System.Threading.Tasks.Task<HttpResponseMessage> RunAsync([HttpTrigger(AuthorizationLevel.Function, "post", Route = "team/users/{TeamID}/{UserID}")]HttpRequestMessage req, int TeamID, int UserID, TraceWriter log)
+        public static async System.Threading.Tasks.Task<HttpResponseMessage> RunAsync([HttpTrigger(AuthorizationLevel.Function, "post", Route = "team/users/{TeamID}/{UserID}")]HttpRequestMessage req, Guid TeamID, Guid UserID, TraceWriter log)
         {
             string data = await req.Content.ReadAsStringAsync();
             var newTeamUser = JsonConvert.DeserializeObject<TeamUsers>(data);

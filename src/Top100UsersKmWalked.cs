@@ -54,7 +54,7 @@ namespace FunctionApp
             catch (Exception ex)
             {
 
-                return req.CreateResponse(HttpStatusCode.InternalServerError, ex);
+                return req.CreateResponse(HttpStatusCode.InternalServerError, "something went wrong");
             }
 
 

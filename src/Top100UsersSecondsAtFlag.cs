@@ -51,7 +51,7 @@ namespace FunctionApp
             }
             catch (Exception e)
             {
-                return req.CreateResponse(HttpStatusCode.InternalServerError, e);
+                return req.CreateResponse(HttpStatusCode.InternalServerError, "something went wrong");
             }
         }
     }

@@ -45,7 +45,7 @@ namespace FunctionApp
             }
             catch(Exception e)
             {
-                return req.CreateResponse(HttpStatusCode.OK, "Username exists");
+                return req.CreateResponse(HttpStatusCode.InternalServerError, "something went wrong");
             }
         }
     }

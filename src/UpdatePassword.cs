@@ -32,7 +32,7 @@ namespace FunctionApp
                         String myQuery = String.Format($"UPDATE TblUser SET Password = @Password WHERE UserID=@UserID");
 
                         myCommand.CommandText = (myQuery);
-                        myCommand.Parameters.AddWithValue("@Password", user.Password);
+                        myCommand.Parameters.AddWithValue("@Password", PasswordHash.Of(user.Password));
                         myCommand.Parameters.AddWithValue("@UserID", user.UserID);
                         myCommand.ExecuteNonQuery();
                     }
@@ -44,7 +44,7 @@ namespace FunctionApp
             }
             catch (Exception e)
             {
-                return req.CreateResponse(HttpStatusCode.OK, "");
+                return req.CreateResponse(HttpStatusCode.InternalServerError, "");
             }
         }
     }

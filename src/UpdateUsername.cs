@@ -43,7 +43,7 @@ namespace FunctionApp
             }
             catch (Exception e)
             {
-                return req.CreateResponse(HttpStatusCode.OK, "something went wrong");
+                return req.CreateResponse(HttpStatusCode.InternalServerError, "something went wrong");
             }
         }
     }

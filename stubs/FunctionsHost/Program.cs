@@ -1,5 +1,6 @@
 // Stands in for the Azure Functions host: serves each [FunctionName] method's HttpTrigger route under /api.
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -45,7 +46,7 @@ public static class Program
     {
         var req = new HttpRequestMessageFeature(context).HttpRequestMessage;
         var args = function.GetParameters().Select(p => p.ParameterType == typeof(HttpRequestMessage) ? req
-            : context.Request.RouteValues.TryGetValue(p.Name, out var value) ? Convert.ChangeType(value, p.ParameterType) : null);
+            : context.Request.RouteValues.TryGetValue(p.Name, out var value) ? TypeDescriptor.GetConverter(p.ParameterType).ConvertFromInvariantString((string)value) : null);
         var result = function.Invoke(null, args.ToArray());
         var response = result as HttpResponseMessage ?? await (Task<HttpResponseMessage>)result;
         context.Response.StatusCode = (int)response.StatusCode;

@@ -45,7 +45,18 @@ namespace System.Data.SqlClient
         public string CommandText { get; set; }
         public SqlParameterCollection Parameters { get; }
 
-        public int ExecuteNonQuery() => Prepare().ExecuteNonQuery();
+        // A broken UNIQUE or PRIMARY KEY constraint is SQL Server's error 2627.
+        public int ExecuteNonQuery()
+        {
+            try
+            {
+                return Prepare().ExecuteNonQuery();
+            }
+            catch (SqliteException e) when (e.SqliteExtendedErrorCode == 2067 || e.SqliteExtendedErrorCode == 1555)
+            {
+                throw new SqlException(2627, e);
+            }
+        }
 
         public SqlDataReader ExecuteReader() => new SqlDataReader(Prepare().ExecuteReader());
 
@@ -59,6 +70,16 @@ namespace System.Data.SqlClient
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
             return inner;
         }
+    }
+
+    public class SqlException : Exception
+    {
+        internal SqlException(int number, Exception inner) : base(inner.Message, inner)
+        {
+            Number = number;
+        }
+
+        public int Number { get; }
     }
 
     public class SqlDataReader

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using AirsoftFunctionApp.Model;
@@ -20,13 +21,13 @@ namespace FunctionApp.Tests
             this.fixture = fixture;
         }
 
-        private async Task<string> Send(HttpMethod method, string route, object body = null)
+        private async Task<string> Send(HttpMethod method, string route, object body = null, HttpStatusCode expected = HttpStatusCode.OK)
         {
             var request = new HttpRequestMessage(method, route);
             if (body != null)
                 request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
             var response = await fixture.Client.SendAsync(request);
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal(expected, response.StatusCode);
             return await response.Content.ReadAsStringAsync();
         }
 
@@ -40,6 +41,13 @@ namespace FunctionApp.Tests
                 cmd.Parameters.AddWithValue("@id", id.ToString());
                 return cmd.ExecuteScalar();
             }
+        }
+
+        private void AssertHashOf(string password, Guid id)
+        {
+            var parts = ((string)Query("SELECT Password FROM TblUser WHERE UserID = @id", id)).Split(':');
+            var hash = Rfc2898DeriveBytes.Pbkdf2(password, Convert.FromBase64String(parts[1]), int.Parse(parts[0]), HashAlgorithmName.SHA256, 32);
+            Assert.Equal(parts[2], Convert.ToBase64String(hash));
         }
 
         private async Task<Guid> AddUser(double kmWalked = 0, string secondsAtFlag = "0")
@@ -61,6 +69,7 @@ namespace FunctionApp.Tests
         {
             var id = await AddUser();
             Assert.Equal("user " + id, Query("SELECT Username FROM TblUser WHERE UserID = @id", id));
+            AssertHashOf("secret", id);
         }
 
         [Fact]
@@ -103,7 +112,8 @@ namespace FunctionApp.Tests
         {
             var id = Guid.NewGuid();
             var userId = Guid.NewGuid();
-            await Send(HttpMethod.Post, "team/users/1/2", new { ID = id, UserID = userId, TeamID = Guid.NewGuid() });
+            var teamId = Guid.NewGuid();
+            await Send(HttpMethod.Post, "team/users/" + teamId + "/" + userId, new { ID = id, UserID = userId, TeamID = teamId });
             Assert.Equal(userId.ToString(), Query("SELECT UserID FROM TblTeamUser WHERE ID = @id", id));
         }
 
@@ -134,6 +144,22 @@ namespace FunctionApp.Tests
         }
 
         [Fact]
+        public async Task LeaderboardsAnswerAnErrorWithoutItsDetails()
+        {
+            var id = Guid.NewGuid();
+            Query("INSERT INTO TblUser (UserID, Username) VALUES (@id, @id)", id);
+            try
+            {
+                foreach (var route in new[] { "users/leaderboard/km/", "users/leaderboard/flag/" })
+                    Assert.Equal("\"something went wrong\"", await Send(HttpMethod.Get, route, null, HttpStatusCode.InternalServerError));
+            }
+            finally
+            {
+                Query("DELETE FROM TblUser WHERE UserID = @id", id);
+            }
+        }
+
+        [Fact]
         public async Task UpdateKmWalkedStoresTheNewDistance()
         {
             var id = await AddUser();
@@ -146,7 +172,17 @@ namespace FunctionApp.Tests
         {
             var id = await AddUser();
             Assert.Equal(JsonConvert.SerializeObject(id), await Send(HttpMethod.Put, "user/password", new { UserID = id, Password = "changed" }));
-            Assert.Equal("changed", Query("SELECT Password FROM TblUser WHERE UserID = @id", id));
+            AssertHashOf("changed", id);
+        }
+
+        [Fact]
+        public async Task FailedWritesAnswerAServerError()
+        {
+            var bad = new { UserID = "nope" };
+            await Send(HttpMethod.Post, "User/", bad, HttpStatusCode.InternalServerError);
+            await Send(HttpMethod.Put, "user/password", bad, HttpStatusCode.InternalServerError);
+            await Send(HttpMethod.Put, "user/username/", bad, HttpStatusCode.InternalServerError);
+            await Send(HttpMethod.Put, "location/km/" + Guid.NewGuid(), bad, HttpStatusCode.InternalServerError);
         }
 
         [Fact]
