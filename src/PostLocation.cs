@@ -38,7 +38,6 @@ namespace FunctionApp
                     cmd.ExecuteNonQuery();
                 }
 
-                string json = JsonConvert.SerializeObject(location);
                 return req.CreateResponse(HttpStatusCode.OK, location.LocationID);
             }
         }

@@ -34,7 +34,6 @@ namespace FunctionApp
                     cmd.ExecuteNonQuery();
                 }
 
-                string json = JsonConvert.SerializeObject(team);
                 return req.CreateResponse(HttpStatusCode.OK, team.TeamID);
             }
         }

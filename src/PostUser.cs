@@ -38,7 +38,6 @@ namespace FunctionApp
                         cmd.ExecuteNonQuery();
                     }
 
-                    string json = JsonConvert.SerializeObject(user);
                     return req.CreateResponse(HttpStatusCode.OK, user.UserID);
                 }
             }

@@ -35,7 +35,6 @@ namespace FunctionApp
                     cmd.ExecuteNonQuery();
                 }
 
-                string json = JsonConvert.SerializeObject(newTeamUser);
                 return req.CreateResponse(HttpStatusCode.OK);
             }
         }

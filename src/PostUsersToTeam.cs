@@ -34,7 +34,6 @@ namespace FunctionApp
                     cmd.ExecuteNonQuery();
                 }
 
-                string json = JsonConvert.SerializeObject(newTeamUser);
                 return req.CreateResponse(HttpStatusCode.OK);
             }
         }

@@ -23,7 +23,6 @@ namespace FunctionApp
             try
             {
                 List<Users> TopUsers = new List<Users>();
-                string json;
                 using (SqlConnection conn = new SqlConnection(CONNECTIONSTRING))
                 {
                     conn.Open();
@@ -48,7 +47,6 @@ namespace FunctionApp
 
                 }
 
-              json = JsonConvert.SerializeObject(TopUsers);
               return req.CreateResponse(HttpStatusCode.OK, TopUsers);
             }
             catch (Exception ex)

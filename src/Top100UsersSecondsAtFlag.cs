@@ -45,7 +45,6 @@ namespace FunctionApp
 
                     }
                 }
-                string jsonResult = JsonConvert.SerializeObject(list);
                 return req.CreateResponse(HttpStatusCode.OK, list);
 
             }

@@ -36,7 +36,6 @@ namespace FunctionApp
                         myCommand.Parameters.AddWithValue("@UserID", user.UserID);
                         myCommand.ExecuteNonQuery();
                     }
-                    String jsonResult = JsonConvert.SerializeObject(user);
                     return req.CreateResponse(HttpStatusCode.OK, user.UserID);
                 }
 

@@ -37,7 +37,6 @@ namespace FunctionApp
                         myCommand.Parameters.AddWithValue("@UserID", (object)userid ?? DBNull.Value);
                         myCommand.ExecuteNonQuery();
                     }
-                    string jsonResult = JsonConvert.SerializeObject(user);
                     return req.CreateResponse(HttpStatusCode.OK, user.UserID);
                 }
             }
