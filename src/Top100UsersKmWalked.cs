@@ -30,7 +30,7 @@ namespace FunctionApp
                     {
                         cmd.Connection = conn;
 
-                        string getTopUsers = string.Format("SELECT TOP 100 * FROM tblUser order by KmWalked DESC");
+                        string getTopUsers = "SELECT TOP 100 * FROM tblUser order by KmWalked DESC";
                         cmd.CommandText = getTopUsers;
                         SqlDataReader sqlDataReader = cmd.ExecuteReader();
                         while (sqlDataReader.Read())

@@ -29,8 +29,8 @@ namespace FunctionApp
                     using (SqlCommand myCommand = new SqlCommand())
                     {
                         myCommand.Connection = myConnection;
-                        string myQuery = String.Format($"SELECT TOP 100 UserID, Username, KmWalked, SecondsAtFlag FROM tblUser order by SecondsAtFlag DESC");
-                        myCommand.CommandText = (myQuery);
+                        string myQuery = "SELECT TOP 100 UserID, Username, KmWalked, SecondsAtFlag FROM tblUser order by SecondsAtFlag DESC";
+                        myCommand.CommandText = myQuery;
 
                         SqlDataReader reader = myCommand.ExecuteReader();
                         while (reader.Read())

@@ -29,9 +29,9 @@ namespace FunctionApp
                     using (SqlCommand myCommand = new SqlCommand())
                     {
                         myCommand.Connection = myConnection;
-                        String myQuery = String.Format($"UPDATE TblUser SET Password = @Password WHERE UserID=@UserID");
+                        String myQuery = "UPDATE TblUser SET Password = @Password WHERE UserID=@UserID";
 
-                        myCommand.CommandText = (myQuery);
+                        myCommand.CommandText = myQuery;
                         myCommand.Parameters.AddWithValue("@Password", PasswordHash.Of(user.Password));
                         myCommand.Parameters.AddWithValue("@UserID", user.UserID);
                         myCommand.ExecuteNonQuery();

@@ -30,9 +30,9 @@ namespace FunctionApp
                     {
                         myCommand.Connection = myConnection;
                         String myQuery =
-                            String.Format($"UPDATE TblUser SET KmWalked = @KmWalked WHERE UserID=@UserID");
+                            "UPDATE TblUser SET KmWalked = @KmWalked WHERE UserID=@UserID";
 
-                        myCommand.CommandText = (myQuery);
+                        myCommand.CommandText = myQuery;
                         myCommand.Parameters.AddWithValue("@KmWalked", user.KmWalked);
                         myCommand.Parameters.AddWithValue("@UserID", (object)userid ?? DBNull.Value);
                         myCommand.ExecuteNonQuery();
