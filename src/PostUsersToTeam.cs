@@ -26,8 +26,8 @@ namespace FunctionApp
                 {
                     cmd.Connection = conn;
 
-                    string newUser = "INSERT INTO TblTeamUser VALUES (@ID,@UserID, @TeamID)";
-                    cmd.CommandText = newUser;
+                    string newTeamUsers = "INSERT INTO TblTeamUser VALUES (@ID,@UserID, @TeamID)";
+                    cmd.CommandText = newTeamUsers;
                     cmd.Parameters.AddWithValue("@ID", newTeamUser.ID);
                     cmd.Parameters.AddWithValue("@UserID", newTeamUser.UserID);
                     cmd.Parameters.AddWithValue("@TeamID", newTeamUser.TeamID);
